@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class EmitOnCollide : MonoBehaviour
+{
+    [SerializeField]
+    private GameObject particleEffect;
+
+    private void OnCollisionEnter( Collision collision )
+    {
+        // Every contact point gets its own pooled effect, so one collision can spawn several.
+        for ( int i = 0; i < collision.contacts.Length; i++ )
+        {
+            GameObject ghost = EffectPrefabs.Instance[particleEffect];
+
+            ghost.transform.position = collision.contacts[i].point;
+
+            ghost.GetComponent<EventParticles>().Play();
+        }
+    }
+}

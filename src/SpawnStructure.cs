@@ -1,0 +1,30 @@
+using UnityEngine;
+
+[RequireComponent(typeof(CaptureStructure))]
+public class SpawnStructure : UnitController {
+    /// <summary>
+    /// Spawns units for whichever player currently owns the captured structure.
+    /// </summary>
+    private CaptureStructure capSys;
+
+    protected override void Start() {
+        base.Start();
+        capSys = GetComponent<CaptureStructure>();
+    }
+
+    protected override void Update () {
+        base.Update();
+        CheckOwner();
+    }
+
+    private void CheckOwner() {
+        int index = capSys.Owner;
+        // An owner of -1 means not captured; spawning stays with the previous owner.
+        if (index != -1) {
+            if (owner == null || owner.PlayerIndex != index) {
+                owner = GameController.Instance.Players[index];
+            }
+        }
+    }
+    
+}
