@@ -151,7 +151,7 @@ public class CaptureStructure : MonoBehaviour
 
 		int potentialOwner = -1;
 
-		// Find the player with the highest influence
+		// Find the player with the highest influence, and the runner-up
 		for ( int i = 0; i < playersInRange; i++ )
 		{
 			float curInfluence = PlayerInfluence[i];
@@ -162,6 +162,10 @@ public class CaptureStructure : MonoBehaviour
 				highestInfluence = curInfluence;
 
 				potentialOwner = PlayerInfluence.Keys.ElementAt( i );
+			}
+			else if ( curInfluence > secondHighestInfluence )
+			{
+				secondHighestInfluence = curInfluence;
 			}
 		}
 

@@ -115,6 +115,7 @@ public class GameController : MonoBehaviour {
     }
 
     public void MoveUnit(int target, Vector3 to) {
+        players[target].transform.position = to;
     }
 
     void OnPlayerDeath(Player player) {

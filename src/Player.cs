@@ -162,9 +162,11 @@ public class Player : MonoBehaviour, IKillable, IHealable, ITargetable {
             // directly ahead must be closer than 6 units (1 − 6 × 0.05 = 0.7).
             float distDisadvantage = dot - dist * 0.05f;
 
-            // forceDisable or a zero horn direction stops every unit.
+            // forceDisable or a zero horn direction stops every unit. A unit in the cone is under
+            // command for this tick, so its soldier does not chase.
             if (!forceDisable && distDisadvantage > 0.7f) {
                 units[i].Direction = (walkDirection).normalized;
+                units[i].commandOrdersGiven = true;
             } else{
                 units[i].Direction = Vector3.zero;
             }

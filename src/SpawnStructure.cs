@@ -19,10 +19,11 @@ public class SpawnStructure : UnitController {
 
     private void CheckOwner() {
         int index = capSys.Owner;
-        // An owner of -1 means not captured; spawning stays with the previous owner.
+        // An owner of -1 means not captured; spawning stays with the previous owner. Players shrinks
+        // as players die, so the owner is looked up by its index, not its position in the list.
         if (index != -1) {
             if (owner == null || owner.PlayerIndex != index) {
-                owner = GameController.Instance.Players[index];
+                owner = GameController.Instance.Players.Find(p => p.PlayerIndex == index);
             }
         }
     }

@@ -1,0 +1,132 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static JobTests;
+
+/// <summary>The rules that the jobs rest on, each a different path through the scripts.</summary>
+public class RuleTests {
+    [Fact]
+    public void BlowStartsOnlyWithFullBreathAndEndsOnReleaseOrEmptyBreath() {
+        Level();
+        CarnyxSounds sounds = Scenes.Get<CarnyxSounds>(P(0), "sounds");
+        Run("press Push0", "wait 0.1");
+        Assert.True(sounds.Playing);
+        Run("release Push0", "wait 0.1");
+        Assert.False(sounds.Playing);
+        Run("press Push0", "wait 0.1");
+        Assert.False(sounds.Playing);
+        Run("release Push0", "wait 2", "press Pull0", "wait 0.1");
+        Assert.True(sounds.Playing);
+        Run("wait 5");
+        Assert.False(sounds.Playing);
+    }
+
+    [Fact]
+    public void DamageToExactlyZeroDoesNotKillAndBelowZeroKillsOnce() {
+        Level();
+        Player player = P(0);
+        int deaths = 0;
+        player.PlayerDeathEvent += p => deaths++;
+        player.Damage(60);
+        Assert.True(player.gameObject.activeSelf);
+        player.Damage(1);
+        player.Damage(1);
+        Assert.False(player.gameObject.activeSelf);
+        Assert.Equal(1, deaths);
+    }
+
+    [Fact]
+    public void AFixedPoolInUseMakesTheSpawnerWaitWhileAFlexibleOneGrows() {
+        Game.Start();
+        Scenes.Set(Scenes.spawnerPrefab.GetComponent<UnitController>(), "unitPool", 3);
+        Run("press Space", "wait 0.1", "click Play", "wait 5");
+        Assert.Equal(3, Host.FindAll<FootSoldier>().Count(s => s.gameObject.activeSelf && s.Owner == 0));
+        PrefabPool flexible = new PrefabPool(Scenes.unitPrefab, 1, true);
+        Assert.NotSame(flexible.GetNext(), flexible.GetNext());
+        PrefabPool fixedPool = new PrefabPool(Scenes.unitPrefab, 1, false);
+        Assert.Same(fixedPool.GetNext(), fixedPool.GetNext());
+        Assert.True(fixedPool.IsDepleted);
+    }
+
+    [Fact]
+    public void ASoldierDropsATargetBeyondBreakoffDistance() {
+        Level();
+        GameObject go = new GameObject("Watcher") { layer = 8 };
+        go.transform.position = Find("NpcRally0").position + new Vector3(0, 0, 2);
+        go.AddComponent<CapsuleCollider>();
+        go.AddComponent<GameUnit>().enabled = false;
+        Soldier soldier = Scenes.Add<Soldier>(go, "owner", 1, "sightWidth", 4f, "sightHeight", 2f, "sightInterval", 0.2f, "breakoffDistance", 6f, "layers", (LayerMask)256);
+        Run("wait 0.1");
+        Assert.Equal(0, Scenes.Get<GameObject>(soldier, "attackTarget").GetComponent<Soldier>().Owner);
+        go.transform.position += new Vector3(0, 0, 7);
+        Run("wait 0.3");
+        Assert.Null(Scenes.Get<GameObject>(soldier, "attackTarget"));
+    }
+
+    static CaptureStructure Structure(int owner, float ownership, params int[] counts) {
+        Level();
+        CaptureStructure structure = Host.FindAll<CaptureStructure>().Single();
+        structure.transform.position = new Vector3(0, 1, -6);
+        Scenes.Set(structure, "owner", owner);
+        Scenes.Set(structure, "neutralOwner", 0);
+        Scenes.Set(structure, "ownership", ownership);
+        Scenes.Set(structure, "fullOwnership", owner != -1);
+        for (int player = 0; player < counts.Length; player++) {
+            for (int i = 0; i < counts[player]; i++) {
+                FootSoldier unit = Object.Instantiate(Scenes.unitPrefab).GetComponent<FootSoldier>();
+                unit.enabled = false;
+                unit.Owner = player;
+                unit.transform.position = structure.transform.position;
+            }
+        }
+        return structure;
+    }
+
+    [Fact]
+    public void CaptureNeedsALeadOfMoreThanFourAndOwnershipPast100() {
+        CaptureStructure structure = Structure(1, 100, 5, 3);
+        Run("wait 2");
+        Assert.Equal(100f, Scenes.Get<float>(structure, "ownership"));
+        Assert.Equal(1, structure.Owner);
+
+        structure = Structure(-1, 90, 1);
+        Run("wait 1");
+        Assert.Equal(100f, Scenes.Get<float>(structure, "ownership"));
+        Assert.Equal(-1, structure.Owner);
+        Run("wait 1");
+        Assert.Equal(0, structure.Owner);
+
+        structure = Structure(1, 15, 5);
+        Run("wait 1");
+        Assert.Equal(1, structure.Owner);
+        Run("wait 2");
+        Assert.Equal(-1, structure.Owner);
+        Assert.Same(Scenes.materials[2], structure.GetComponent<MeshRenderer>().sharedMaterial);
+    }
+
+    [Fact]
+    public void ASpawnStructureFindsItsOwnerAfterAnotherPlayerIsOut() {
+        CaptureStructure structure = Structure(1, 100);
+        P(0).Kill();
+        Run("wait 0.1");
+        Assert.Same(P(1), Scenes.Get<Player>(structure.GetComponent<SpawnStructure>(), "owner"));
+    }
+
+    [Fact]
+    public void EffectsStayOnWithoutDelayStopOnDisableAndGrowTheirPool() {
+        Level();
+        EventParticles first = EffectPrefabs.Instance[Scenes.deathEffect].GetComponent<EventParticles>();
+        EventParticles second = EffectPrefabs.Instance[Scenes.deathEffect].GetComponent<EventParticles>();
+        Assert.NotSame(first, second);
+        Scenes.Set(first, "deactivateDelay", 0f);
+        first.Play();
+        Run("wait 2");
+        Assert.True(first.IsPlaying && first.gameObject.activeSelf);
+        first.Disable(0.5f);
+        Assert.False(first.GetComponent<ParticleSystem>().enableEmission);
+        Assert.True(first.gameObject.activeSelf);
+        Run("wait 0.6");
+        Assert.False(first.gameObject.activeSelf);
+        Assert.Same(first.gameObject, EffectPrefabs.Instance[Scenes.deathEffect]);
+    }
+}
