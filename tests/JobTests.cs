@@ -218,7 +218,7 @@ public class JobTests {
         Level();
         new UnitMoveCommand(1, new Vector3(2, 1, 3)).Execute(GameController.Instance);
         Assert.Equal(new Vector3(2, 1, 3), GameController.Instance.Players[1].transform.position);
-        Assert.True(typeof(UnitMoveCommand).IsSerializable);
+        Assert.True(typeof(UnitMoveCommand).IsDefined(typeof(System.SerializableAttribute), false));
     }
 
     [Fact]

@@ -22,6 +22,17 @@ public class RuleTests {
     }
 
     [Fact]
+    public void ASoldierInTheHornsConeFollowsTheHornRatherThanItsTarget() {
+        Level();
+        Run("wait 2", "mouse 640 360");
+        FootSoldier soldier = Units(0)[0].GetComponent<FootSoldier>();
+        float before = soldier.transform.position.x;
+        Scenes.Set(soldier, "attackTarget", P(1).gameObject);
+        Run("press Pull0", "wait 0.5");
+        Assert.True(soldier.transform.position.x < before - 0.3f);
+    }
+
+    [Fact]
     public void DamageToExactlyZeroDoesNotKillAndBelowZeroKillsOnce() {
         Level();
         Player player = P(0);
