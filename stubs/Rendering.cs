@@ -180,8 +180,8 @@ namespace UnityEngine.AI {
 namespace UnityStandardAssets.Water {
     using UnityEngine;
 
-    /// <summary>Stand-in for the water reflection renderer: keeps the last tile and camera, draws nothing.</summary>
-    public class PlanarReflection : MonoBehaviour {
+    /// <summary>What both water renderers keep: the last tile and camera. Nothing is drawn.</summary>
+    public abstract class WaterTileRenderer : MonoBehaviour {
         public Transform tile;
         public Camera renderingCamera;
 
@@ -191,14 +191,11 @@ namespace UnityStandardAssets.Water {
         }
     }
 
-    /// <summary>Stand-in for the water base renderer: keeps the last tile and camera, draws nothing.</summary>
-    public class WaterBase : MonoBehaviour {
-        public Transform tile;
-        public Camera renderingCamera;
+    /// <summary>Stand-in for the water reflection renderer.</summary>
+    public class PlanarReflection : WaterTileRenderer {
+    }
 
-        public void WaterTileBeingRendered(Transform tr, Camera currentCam) {
-            tile = tr;
-            renderingCamera = currentCam;
-        }
+    /// <summary>Stand-in for the water base renderer.</summary>
+    public class WaterBase : WaterTileRenderer {
     }
 }
