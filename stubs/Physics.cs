@@ -32,14 +32,19 @@ namespace UnityEngine {
         internal abstract Vector3 ClosestPoint(Vector3 p);
         internal abstract bool RayHit(Vector3 origin, Vector3 dir, out float t, out Vector3 normal);
 
-        /// <summary>Distance from the segment a-b to the shape, with a ternary search along the segment.</summary>
+        /// <summary>Distance from the segment a-b to the shape.</summary>
         internal float Distance(Vector3 a, Vector3 b) {
+            return Nearest(a, b, Distance);
+        }
+
+        /// <summary>The least of a convex distance along the segment a-b, by ternary search.</summary>
+        internal static float Nearest(Vector3 a, Vector3 b, Func<Vector3, float> distance) {
             float lo = 0, hi = 1;
             for (int i = 0; i < 40; i++) {
                 float m1 = lo + (hi - lo) / 3, m2 = hi - (hi - lo) / 3;
-                if (Distance(Vector3.Lerp(a, b, m1)) <= Distance(Vector3.Lerp(a, b, m2))) hi = m2; else lo = m1;
+                if (distance(Vector3.Lerp(a, b, m1)) <= distance(Vector3.Lerp(a, b, m2))) hi = m2; else lo = m1;
             }
-            return Distance(Vector3.Lerp(a, b, lo));
+            return distance(Vector3.Lerp(a, b, lo));
         }
 
         internal bool Live {
@@ -191,16 +196,7 @@ namespace UnityEngine {
 
         static float SegmentToCapsule(Vector3 a, Vector3 b, CapsuleCollider cap) {
             cap.Segment(out Vector3 c, out Vector3 d);
-            float lo = 0, hi = 1;
-            Func<float, float> f = s => {
-                Vector3 p = Vector3.Lerp(a, b, s);
-                return Vector3.Distance(p, CapsuleCollider.OnSegment(p, c, d));
-            };
-            for (int i = 0; i < 40; i++) {
-                float m1 = lo + (hi - lo) / 3, m2 = hi - (hi - lo) / 3;
-                if (f(m1) <= f(m2)) hi = m2; else lo = m1;
-            }
-            return Math.Max(f(lo) - cap.radius, 0);
+            return Math.Max(Collider.Nearest(a, b, p => Vector3.Distance(p, CapsuleCollider.OnSegment(p, c, d))) - cap.radius, 0);
         }
 
         internal static bool Meets(Collider a, Collider b) {
