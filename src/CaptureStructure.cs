@@ -280,10 +280,10 @@ public class CaptureStructure : MonoBehaviour
 			GetComponent<AssignColor>().Assign( owner );
 		}
 
-		// fullOwnership stays set once reached. Only losing the owner clears it.
+		// fullOwnership is reached at 100 with an owner and stays set. Only losing the owner clears it.
 		if ( !fullOwnership )
 		{
-			if ( ownership == 100 )
+			if ( ownership == 100 && owner != -1 )
 			{
 				ownershipColor = GameController.Instance.PlayerColors[potentialOwner];
 				fullOwnership = true;

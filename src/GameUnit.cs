@@ -73,7 +73,7 @@ public class GameUnit : MonoBehaviour {
                 if (!agentOverwrite)
                     destination = transform.position + direction * 2f;
 
-                if (!singleJumpInit) {
+                if (!singleJumpInit || leapCount >= 1) {
                     // minDifference is a dead zone: inside it the unit brakes instead of pathing.
                     if (Vector3.Distance(transform.position, destination) > minDifference) {
                         animator.SetBool("Walking", true);
@@ -101,7 +101,7 @@ public class GameUnit : MonoBehaviour {
                     }
                 } else {
                     // leapCount is only ever incremented, so a unit leaps at most once while this
-                    // component lives.
+                    // component lives; after that it walks to its target.
                     if (leapCount < 1) {
                         agent.SetDestination(destination);
                         LeapToTarget();

@@ -193,6 +193,8 @@ public class Player : MonoBehaviour, IKillable, IHealable, ITargetable {
 
     public void Heal(float amount) {
         currentHealth += amount;
+        if (currentHealth > maxHealth)
+            currentHealth = maxHealth;
         HealthChangedEvent(currentHealth / maxHealth);
     }
 

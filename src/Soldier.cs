@@ -38,10 +38,11 @@ public class Soldier : MonoBehaviour, IKillable, IHealable, ITargetable {
     }
 
     /// <summary>
-    /// Pooled objects are reused, so target and sight state are cleared each time the object is
-    /// enabled.
+    /// Pooled objects are reused, so health, target and sight state are reset each time the object
+    /// is enabled.
     /// </summary>
     void OnEnable() {
+        health = MAX_HEALTH;
         sightEnabled = false;
         Seen = new Collider[SEEN_BUFFER_SIZE];
         targetedBy = null;
@@ -68,7 +69,7 @@ public class Soldier : MonoBehaviour, IKillable, IHealable, ITargetable {
                 // Box center sits sightWidth times the square root of 2 ahead, e.g. width 2 puts
                 // it about 2.83 units forward.
                 Vector3 sqrCenter = transform.position + transform.forward * Mathf.Sqrt(Mathf.Pow(sightWidth, 2f) * 2f);
-                Physics.OverlapBoxNonAlloc(sqrCenter, Vector3.one * sightWidth, Seen, Quaternion.Euler(0, 45, 0), 256);
+                Physics.OverlapBoxNonAlloc(sqrCenter, Vector3.one * sightWidth, Seen, Quaternion.Euler(0, 45, 0), layers);
             }
             
             FindTarget(Seen);

@@ -97,8 +97,9 @@ public class UnitController : MonoBehaviour {
                 agent.SetDestination(rallyPoint.position);
 
                 duration = 2;
-                // Waits at least 2 seconds and until the unit is within 1 unit of the rally point.
-                while(Vector3.Distance(agent.transform.position, rallyPoint.position) > 1f || duration > 0) {
+                // Waits at least 2 seconds and until the unit is within 1 unit of the end of its path
+                // to the rally point, or is killed.
+                while(go.activeSelf && (Vector3.Distance(agent.transform.position, agent.pathEndPosition) > 1f || duration > 0)) {
                     duration -= Time.deltaTime;
                     yield return null;
                 }

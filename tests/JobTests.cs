@@ -31,6 +31,10 @@ public class JobTests {
         return Host.FindAll<Transform>().First(t => t.name == name);
     }
 
+    internal static FootSoldier Walking(int index) {
+        return Host.FindAll<FootSoldier>().SingleOrDefault(s => s.gameObject.activeSelf && s.Owner == index && !Units(index).Contains(s.GetComponent<GameUnit>()));
+    }
+
     static float AverageX(List<GameUnit> units) {
         return units.Average(u => u.transform.position.x);
     }
@@ -119,7 +123,7 @@ public class JobTests {
         Assert.All(Units(0), u => Assert.True(Vector3.Distance(u.transform.position, rally) <= 1.01f));
         Assert.All(Units(0), u => Assert.Same(Scenes.materials[0], u.GetComponent<MeshRenderer>().sharedMaterial));
         Run("wait 1.5");
-        FootSoldier walking = Host.FindAll<FootSoldier>().Single(s => s.gameObject.activeSelf && s.Owner == 0 && !Units(0).Contains(s.GetComponent<GameUnit>()));
+        FootSoldier walking = Walking(0);
         Assert.True(Vector3.Distance(walking.transform.position, Find("NpcEnd0").position) <= 3.01f);
         Run("wait 3");
         Assert.Equal(Vector3.one, walking.transform.localScale);

@@ -33,7 +33,7 @@ public class RuleTests {
     }
 
     [Fact]
-    public void DamageToExactlyZeroDoesNotKillAndBelowZeroKillsOnce() {
+    public void DamageToExactlyZeroDoesNotKillAndBelowZeroKillsOnceAndAReusedSoldierIsWhole() {
         Level();
         Player player = P(0);
         int deaths = 0;
@@ -44,6 +44,37 @@ public class RuleTests {
         player.Damage(1);
         Assert.False(player.gameObject.activeSelf);
         Assert.Equal(1, deaths);
+        PrefabPool pool = new PrefabPool(Scenes.unitPrefab, 1, false);
+        Soldier soldier = pool.GetNext().GetComponent<Soldier>();
+        soldier.Damage(100);
+        Assert.Same(soldier.gameObject, pool.GetNext());
+        soldier.Damage(20);
+        Assert.True(soldier.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ASpawnerGoesOnWhenItsNewUnitIsKilledOnTheWay() {
+        Level();
+        Run("wait 1.5");
+        Walking(0).Kill();
+        Run("wait 4");
+        Assert.NotNull(Walking(0));
+    }
+
+    [Fact]
+    public void ASoldierThatLeaptOnceWalksToATargetThatMovesOutOfReach() {
+        Level();
+        FootSoldier soldier = Units(0)[0].GetComponent<FootSoldier>();
+        GameObject mark = Object.Instantiate(Scenes.unitPrefab);
+        mark.GetComponent<FootSoldier>().enabled = false;
+        mark.GetComponent<FootSoldier>().Owner = 1;
+        mark.transform.position = soldier.transform.position + new Vector3(0, 0, -5);
+        Scenes.Set(soldier, "attackTarget", mark);
+        Run("wait 0.5");
+        Vector3 landed = soldier.transform.position;
+        mark.transform.position = landed + new Vector3(-5, 0, 0);
+        Run("wait 0.5");
+        Assert.True(soldier.transform.position.x < landed.x - 0.5f);
     }
 
     [Fact]
@@ -83,14 +114,18 @@ public class RuleTests {
         Scenes.Set(structure, "ownership", ownership);
         Scenes.Set(structure, "fullOwnership", owner != -1);
         for (int player = 0; player < counts.Length; player++) {
-            for (int i = 0; i < counts[player]; i++) {
-                FootSoldier unit = Object.Instantiate(Scenes.unitPrefab).GetComponent<FootSoldier>();
-                unit.enabled = false;
-                unit.Owner = player;
-                unit.transform.position = structure.transform.position;
-            }
+            Crowd(structure, player, counts[player]);
         }
         return structure;
+    }
+
+    static void Crowd(CaptureStructure structure, int player, int count) {
+        for (int i = 0; i < count; i++) {
+            FootSoldier unit = Object.Instantiate(Scenes.unitPrefab).GetComponent<FootSoldier>();
+            unit.enabled = false;
+            unit.Owner = player;
+            unit.transform.position = structure.transform.position;
+        }
     }
 
     [Fact]
@@ -106,6 +141,13 @@ public class RuleTests {
         Assert.Equal(-1, structure.Owner);
         Run("wait 1");
         Assert.Equal(0, structure.Owner);
+
+        structure = Structure(-1, 90, 1);
+        Run("wait 1");
+        Crowd(structure, 1, 14);
+        Run("wait 14");
+        Assert.Equal(1, structure.Owner);
+        Assert.Equal(Color.blue.ToString(), structure.VisualColor.ToString());
 
         structure = Structure(1, 15, 5);
         Run("wait 1");
