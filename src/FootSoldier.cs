@@ -145,11 +145,10 @@ public class FootSoldier : Soldier {
 
     void LeapAttack() {
         Vector3 dir = (attackTarget.transform.position - transform.position);
-        float rad = MELEE_RANGE;
         // Asks the unit to move as a single jump toward the target.
         gUnit.singleJumpInit = true;
         // Lands MELEE_RANGE short of the target, e.g. 10 units away lands at 8.6, so melee can
         // start right away.
-        gUnit.Destination = attackTarget.transform.position - dir.normalized * rad;
+        gUnit.Destination = attackTarget.transform.position - dir.normalized * MELEE_RANGE;
     }
 }

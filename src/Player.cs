@@ -165,7 +165,7 @@ public class Player : MonoBehaviour, IKillable, IHealable, ITargetable {
             // forceDisable or a zero horn direction stops every unit. A unit in the cone is under
             // command for this tick, so its soldier does not chase.
             if (!forceDisable && distDisadvantage > 0.7f) {
-                units[i].Direction = (walkDirection).normalized;
+                units[i].Direction = walkDirection.normalized;
                 units[i].commandOrdersGiven = true;
             } else{
                 units[i].Direction = Vector3.zero;
@@ -179,7 +179,7 @@ public class Player : MonoBehaviour, IKillable, IHealable, ITargetable {
     }
 
     public void SetTargetedBy<T>(T by) where T : ITargetable {
-        targetedBy = (ITargetable)by;
+        targetedBy = by;
     }
 
     public int GetOwner() {
