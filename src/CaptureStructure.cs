@@ -100,10 +100,10 @@ public class CaptureStructure : MonoBehaviour
 
 	private void UpdatePoints()
 	{
-		int playersInRange = PlayerInfluence.Count;
+		int playerCount = PlayerInfluence.Count;
 
 		// Restore all influence to 0
-		for ( int i = 0; i < playersInRange; i++ )
+		for ( int i = 0; i < playerCount; i++ )
 		{
 			PlayerInfluence[i] = 0;
 		}
@@ -138,10 +138,10 @@ public class CaptureStructure : MonoBehaviour
 			// Assign a starting value
 			float dist = 1;
 
-			int owner = target.GetOwner();
+			int targetOwner = target.GetOwner();
 
 			// Add to character's respective influence
-			PlayerInfluence[owner] += dist;
+			PlayerInfluence[targetOwner] += dist;
 		}
 
 		// Evaluate influence on player basis
@@ -152,7 +152,7 @@ public class CaptureStructure : MonoBehaviour
 		int potentialOwner = -1;
 
 		// Find the player with the highest influence, and the runner-up
-		for ( int i = 0; i < playersInRange; i++ )
+		for ( int i = 0; i < playerCount; i++ )
 		{
 			float curInfluence = PlayerInfluence[i];
 

@@ -10,11 +10,11 @@ public class EmitOnCollide : MonoBehaviour
         // Every contact point gets its own pooled effect, so one collision can spawn several.
         for ( int i = 0; i < collision.contacts.Length; i++ )
         {
-            GameObject ghost = EffectPrefabs.Instance[particleEffect];
+            GameObject effect = EffectPrefabs.Instance[particleEffect];
 
-            ghost.transform.position = collision.contacts[i].point;
+            effect.transform.position = collision.contacts[i].point;
 
-            ghost.GetComponent<EventParticles>().Play();
+            effect.GetComponent<EventParticles>().Play();
         }
     }
 }

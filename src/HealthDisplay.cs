@@ -19,10 +19,10 @@ public class HealthDisplay : MonoBehaviour
 
     // Use this for initialization
     void Start () {
-        player.HealthChangedEvent += LungCapacityChanged;
+        player.HealthChangedEvent += HealthChanged;
     }
 
-    private void LungCapacityChanged(float obj) {
+    private void HealthChanged(float obj) {
         bar.fillAmount = obj;
     }
 

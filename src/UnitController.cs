@@ -38,9 +38,9 @@ public class UnitController : MonoBehaviour {
             go.SetActive(true);
             GameUnit unit = go.GetComponent<GameUnit>();
             NavMeshAgent agent = go.GetComponent<NavMeshAgent>();
-            AssignColor[] colorStuff = go.GetComponents<AssignColor>();
-            for(int j = 0; j < colorStuff.Length; j++) {
-                colorStuff[j].Assign(owner.PlayerIndex);
+            AssignColor[] colorAssigners = go.GetComponents<AssignColor>();
+            for(int j = 0; j < colorAssigners.Length; j++) {
+                colorAssigners[j].Assign(owner.PlayerIndex);
             }
             go.GetComponent<FootSoldier>().Owner = owner.PlayerIndex;
             Vector3 random = Random.insideUnitSphere;
@@ -77,9 +77,9 @@ public class UnitController : MonoBehaviour {
                 unit.enabled = false;
                 NavMeshAgent agent = go.GetComponent<NavMeshAgent>();
                 agent.enabled = false;
-                AssignColor[] colorStuff = go.GetComponents<AssignColor>();
-                for(int j = 0; j < colorStuff.Length; j++) {
-                    colorStuff[j].Assign(owner.PlayerIndex);
+                AssignColor[] colorAssigners = go.GetComponents<AssignColor>();
+                for(int j = 0; j < colorAssigners.Length; j++) {
+                    colorAssigners[j].Assign(owner.PlayerIndex);
                 }
                 random = Random.insideUnitSphere;
                 random.y = 0f;
