@@ -65,10 +65,7 @@ public class RuleTests {
     public void ASoldierThatLeaptOnceWalksToATargetThatMovesOutOfReach() {
         Level();
         FootSoldier soldier = Units(0)[0].GetComponent<FootSoldier>();
-        GameObject mark = Object.Instantiate(Scenes.unitPrefab);
-        mark.GetComponent<FootSoldier>().enabled = false;
-        mark.GetComponent<FootSoldier>().Owner = 1;
-        mark.transform.position = soldier.transform.position + new Vector3(0, 0, -5);
+        GameObject mark = Idle(1, soldier.transform.position + new Vector3(0, 0, -5)).gameObject;
         Scenes.Set(soldier, "attackTarget", mark);
         Run("wait 0.5");
         Vector3 landed = soldier.transform.position;
@@ -121,11 +118,16 @@ public class RuleTests {
 
     static void Crowd(CaptureStructure structure, int player, int count) {
         for (int i = 0; i < count; i++) {
-            FootSoldier unit = Object.Instantiate(Scenes.unitPrefab).GetComponent<FootSoldier>();
-            unit.enabled = false;
-            unit.Owner = player;
-            unit.transform.position = structure.transform.position;
+            Idle(player, structure.transform.position);
         }
+    }
+
+    static FootSoldier Idle(int player, Vector3 position) {
+        FootSoldier unit = Object.Instantiate(Scenes.unitPrefab).GetComponent<FootSoldier>();
+        unit.enabled = false;
+        unit.Owner = player;
+        unit.transform.position = position;
+        return unit;
     }
 
     [Fact]
